@@ -47,7 +47,7 @@ namespace ConsoleApplication2
             int succesCounter = 0;
 
             //Параметры файлов находятся в началах строк
-            foreach (var line in input.Split('\n'))
+            foreach (var line in input.TrimEnd().Split('\n'))
             {
                 string filename = "";
                 try
