@@ -35,7 +35,8 @@ namespace ConsoleApplication2
             try
             {
                 string inputLocation = "qt_input.txt"; //Also fine to use absolute path
-                input = new StreamReader(inputLocation).ReadToEnd();
+                using (StreamReader reader = new StreamReader(inputLocation))
+                    input = reader.ReadToEnd();
             }
             catch (Exception e)
             {
@@ -64,7 +65,7 @@ namespace ConsoleApplication2
                     // static.
                     bool isStatic = inputLine.Length > 3 ? (inputLine[3].Replace("\r", "").ToLower() == "s") : false; //Флаг статики - если меняем
 
-                    StreamReader f = new StreamReader(inputLine[0]);
+                    using StreamReader f = new StreamReader(inputLine[0]);
                     string output = f.ReadToEnd();
                     Dictionary<string, Tri[]> things = JsonConvert.DeserializeObject<Dictionary<string, Tri[]>>(output);
                     // Only the first entry of the JSON object is converted; any further keys are
