@@ -66,13 +66,13 @@ namespace ConsoleApplication2
                     bool isStatic = inputLine.Length > 3 ? (inputLine[3].Replace("\r", "").ToLower() == "s") : false; //Флаг статики - если меняем
 
                     using StreamReader f = new StreamReader(inputLine[0]);
-                    string output = f.ReadToEnd();
-                    Dictionary<string, Tri[]> things = JsonConvert.DeserializeObject<Dictionary<string, Tri[]>>(output);
+                    string json = f.ReadToEnd();
+                    Dictionary<string, Tri[]> bodies = JsonConvert.DeserializeObject<Dictionary<string, Tri[]>>(json);
                     // Only the first entry of the JSON object is converted; any further keys are
                     // ignored.
-                    Tri[] one = things.First().Value;
+                    Tri[] fixtures = bodies.First().Value;
 
-                    foreach (Tri element in one)
+                    foreach (Tri element in fixtures)
                     {
                         string staticString = isStatic ? "bodyType: Body.Static;" : "";
 
