@@ -114,9 +114,8 @@ namespace ConsoleApplication2
 
             try
             {
-                var result = sb.ToString();
                 StreamWriter sw = new StreamWriter("qt_output.json");
-                sw.Write(result);
+                sw.Write(sb.ToString());
                 sw.Close();
 
                 Console.WriteLine(@"Done! (parsed " + succesCounter + " files)");
